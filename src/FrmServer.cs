@@ -56,6 +56,7 @@ namespace Telecontrol
             // every window of this class.
             SetClassLong(base.Handle, -26, GetClassLong(base.Handle, -26) | 0x20000);
             base.Icon = Resources.移动授课;
+            this.Notify1.Icon = Resources.移动授课;
         }
 
         protected override void Dispose(bool disposing)
@@ -70,8 +71,12 @@ namespace Telecontrol
         private void FrmServer_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Ends the whole message loop, not just this form, so closing here also ends the rest
-            // of the application.
-            Application.Exit();
+            // of the application. Application.Exit closes this form again with ApplicationExitCall,
+            // which must not call it once more.
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+            {
+                Application.Exit();
+            }
         }
 
         private void FrmServer_Load(object sender, EventArgs e)
@@ -248,11 +253,13 @@ namespace Telecontrol
             this.关于ToolStripMenuItem.Name = "关于ToolStripMenuItem";
             this.关于ToolStripMenuItem.Size = new Size(0x64, 0x16);
             this.关于ToolStripMenuItem.Text = "关于";
+            this.关于ToolStripMenuItem.Click += new EventHandler(this.picAbout_Click);
             this.toolStripMenuItem1.Name = "toolStripMenuItem1";
             this.toolStripMenuItem1.Size = new Size(0x61, 6);
             this.退出ToolStripMenuItem.Name = "退出ToolStripMenuItem";
             this.退出ToolStripMenuItem.Size = new Size(0x64, 0x16);
             this.退出ToolStripMenuItem.Text = "退出";
+            this.退出ToolStripMenuItem.Click += new EventHandler(this.picClose_Click);
             this.panel1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.panel1.BackColor = Color.White;
             this.panel1.Controls.Add(this.pnlLocalIpList);
