@@ -7,6 +7,7 @@ namespace Telecontrol.Tests
     using System.Net;
     using System.Net.Sockets;
     using System.Reflection;
+    using System.Text;
     using System.Threading;
     using System.Windows.Forms;
     using Telecontrol.Controls;
@@ -71,7 +72,7 @@ namespace Telecontrol.Tests
             using (TcpClient tcp = new TcpClient("127.0.0.1", Settings.Default.Port))
             {
                 client = tcp.Client.LocalEndPoint.ToString();
-                byte[] data = System.Text.Encoding.UTF8.GetBytes("你好 tablet\n");
+                byte[] data = Encoding.UTF8.GetBytes("你好 tablet\n");
                 tcp.GetStream().Write(data, 0, data.Length);
             }
             Until(() => Log().Contains("客户端断开 " + client));
