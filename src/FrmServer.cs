@@ -374,9 +374,12 @@ namespace Telecontrol
         private void picClose_Click(object sender, EventArgs e)
         {
             // The service ends with the window, so closing asks for confirmation first.
-            if (new FrmPrompt("关闭可能会导致移动授课退出\n是否关闭？", MessageBoxButtons.OKCancel).ShowDialog() == DialogResult.OK)
+            using (FrmPrompt prompt = new FrmPrompt("关闭可能会导致移动授课退出\n是否关闭？", MessageBoxButtons.OKCancel))
             {
-                this.Close();
+                if (prompt.ShowDialog() == DialogResult.OK)
+                {
+                    this.Close();
+                }
             }
         }
 

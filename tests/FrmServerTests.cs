@@ -87,9 +87,14 @@ namespace Telecontrol.Tests
         {
             FrmServer form = new FrmServer();
             bool keptOnCancel = false;
+            FrmPrompt cancelled = null;
             WhenOpen<FrmServer>(delegate (FrmServer f)
             {
-                WhenOpen<FrmPrompt>(p => Press(p, "取消"));
+                WhenOpen<FrmPrompt>(delegate (FrmPrompt p)
+                {
+                    cancelled = p;
+                    Press(p, "取消");
+                });
                 Click(Field<PictureBox>(f, "picClose"));
                 keptOnCancel = f.Visible;
                 WhenOpen<FrmPrompt>(p => Press(p, "确定"));
@@ -97,6 +102,7 @@ namespace Telecontrol.Tests
             });
             Application.Run(form);
             Assert.True(keptOnCancel);
+            Assert.True(cancelled.IsDisposed);
             Assert.True(form.IsDisposed);
         }
 
