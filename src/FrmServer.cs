@@ -85,12 +85,14 @@ namespace Telecontrol
             string localV4IpList = this.GetLocalV4IpList();
             LogHelper.WriteLog(typeof(FrmServer), "创建二维码");
             // The QR payload is the whole space-separated list, so the tablet receives every
-            // candidate address.
-            this.picQRcode.Image = QRCode.CreateQRCodeImage(localV4IpList);
+            // candidate address. Without an IPv4 address there is nothing to encode.
+            if (localV4IpList.Length > 0)
+            {
+                this.picQRcode.Image = QRCode.CreateQRCodeImage(localV4IpList);
+            }
             this.LoadListView();
             LogHelper.WriteLog(typeof(FrmServer), "准备开启监听服务");
-            // The listener starts only after the UI is filled, so a failed address lookup above
-            // stops the service from starting.
+            // The listener starts only after the UI is filled.
             ServerManger.Instance.Start();
         }
 
@@ -359,8 +361,8 @@ namespace Telecontrol
             };
             list1.Location = new Point(1, 1);
             this.pnlLocalIpList.Controls.Add(list1);
-            // Throws when no IPv4 address was found, because the collection is then empty.
-            this.lblCurrentIp.Text = collection[0].Value;
+            // Left empty when no IPv4 address was found.
+            this.lblCurrentIp.Text = (collection.Count > 0) ? collection[0].Value : string.Empty;
         }
 
         private void picAbout_Click(object sender, EventArgs e)
