@@ -51,10 +51,10 @@ namespace Telecontrol
             this.InitializeComponent();
             base.SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
             base.UpdateStyles();
-            // GCL_STYLE (-26) with CS_DropSHADOW (0x20000) adds a drop shadow to the window class,
+            // GCL_STYLE with CS_DropSHADOW adds a drop shadow to the window class,
             // which FormBorderStyle.None otherwise leaves without a frame. The change applies to
             // every window of this class.
-            SetClassLong(base.Handle, -26, GetClassLong(base.Handle, -26) | 0x20000);
+            SetClassLong(base.Handle, GCL_STYLE, GetClassLong(base.Handle, GCL_STYLE) | CS_DropSHADOW);
             base.Icon = Resources.移动授课;
             this.Notify1.Icon = Resources.移动授课;
         }
@@ -407,12 +407,12 @@ namespace Telecontrol
                 if (Environment.OSVersion.Version.Major == 5)
                 {
                     ReleaseCapture();
-                    SendMessageSafe(this.Handle, 0xa1, 2, 0);
+                    SendMessageSafe(this.Handle, WM_NCLBUTTONDOWN, HT_CAPTION, 0);
                 }
                 else
                 {
                     ReleaseCapture();
-                    SendMessageSafe(this.Handle, 0xa1, 2, 0);
+                    SendMessageSafe(this.Handle, WM_NCLBUTTONDOWN, HT_CAPTION, 0);
                 }
             }
         }
