@@ -20,7 +20,7 @@ namespace Telecontrol
     /// </summary>
     public class FrmServer : Form
     {
-        private const int CS_DropSHADOW = 0x20000;
+        private const int CS_DROPSHADOW = 0x20000;
         private IContainer components = null;
         private ContextMenuStrip contextMenuStrip1;
         private const int GCL_STYLE = -26;
@@ -51,10 +51,10 @@ namespace Telecontrol
             this.InitializeComponent();
             base.SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
             base.UpdateStyles();
-            // GCL_STYLE with CS_DropSHADOW adds a drop shadow to the window class,
+            // GCL_STYLE with CS_DROPSHADOW adds a drop shadow to the window class,
             // which FormBorderStyle.None otherwise leaves without a frame. The change applies to
             // every window of this class.
-            SetClassLong(base.Handle, GCL_STYLE, GetClassLong(base.Handle, GCL_STYLE) | CS_DropSHADOW);
+            SetClassLong(base.Handle, GCL_STYLE, GetClassLong(base.Handle, GCL_STYLE) | CS_DROPSHADOW);
             base.Icon = Resources.移动授课;
             this.Notify1.Icon = Resources.移动授课;
         }
