@@ -100,9 +100,8 @@ namespace Telecontrol
         {
             foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
             {
-                // "InterNetwork" is the name of AddressFamily.InterNetwork, so this keeps IPv4 and
-                // skips IPv6.
-                if (address.AddressFamily.ToString() == "InterNetwork")
+                // InterNetwork is IPv4, so IPv6 addresses are skipped.
+                if (address.AddressFamily == AddressFamily.InterNetwork)
                 {
                     return address;
                 }
@@ -115,7 +114,7 @@ namespace Telecontrol
             string str = string.Empty;
             foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
             {
-                if (address.AddressFamily.ToString() == "InterNetwork")
+                if (address.AddressFamily == AddressFamily.InterNetwork)
                 {
                     str = str + address.ToString() + " ";
                 }
